@@ -1,0 +1,25 @@
+namespace MIPSDisassembler {
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Collections.Generic;
+    using System.Runtime;
+    using System.Runtime.Versioning;
+    using MIPSDisassemblerShared;
+    
+    /// <summary>
+    /// Saved disassembly session: the instruction-set choice, the labels-only flag, per-instruction
+    /// user data and the loaded binaries.
+    /// </summary>
+    [Serializable()]
+    public class DisassembleSerialized {
+        
+        public string disassemblyType;
+
+        public bool labelsOnly;
+        
+        public List<InstructionSerialized> instructions;
+
+        public List<DisassembledFileDetails> binaryData;
+        
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIPSDisassembler
+{
+    /// <summary>
+    /// Returns how far the current job has come, as a fraction.
+    /// </summary>
+    public delegate float GetProgressDelegate();
+}

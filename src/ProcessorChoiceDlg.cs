@@ -1,0 +1,415 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace MIPSDisassembler
+{
+    /// <summary>
+    /// Lets the user pick a processor from tabs built from the configuration and enter a hex start
+    /// address and an optional TLB address. The results are read through the properties after the
+    /// dialog returns OK.
+    /// </summary>
+    public class ProcessorChoiceDlg : Form
+    {
+        private disassembler configFile;
+        private SplitContainer splitContainerListviewAddress;
+        private TextBox textBoxStartAddress;
+        private Label labelStartingAddress;
+        private disassembler.processorRow processorReturnRow;
+        public CheckBox checkBoxTLB;
+        /// <summary>
+        /// Public so the caller can check whether ProcessorReturnStartAddressTlb applies.
+        /// </summary>
+        private TextBox textBoxTLBAddress;
+        private uint processorReturnStartAddress;
+        private uint processorReturnStartAddressTLB;
+        private TabControl tabControlProcessorChoice;
+        private TabPage tabPage1;
+        private TabPage tabPage2;
+        private ListView listViewProcessorChoice;
+        private SplitContainer splitContainerProcessorChoice;
+        private Button buttonCancel;
+        private Button buttonOK;
+        private System.ComponentModel.Container components;
+
+        public ProcessorChoiceDlg(disassembler configFile)
+        {
+            bool flag = false;
+            try
+            {
+                // LoadTabs reads configFile, so it must be assigned before LoadTabs runs.
+                this.configFile = configFile;
+                this.InitializeComponent();
+                this.LoadTabs();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.DisposeComponents();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        private void DisposeComponents()
+        {
+            if (this.components == null)
+                return;
+            System.IDisposable disposable = (System.IDisposable)this.components;
+            if (disposable != null)
+                disposable.Dispose();
+        }
+
+        private void InitializeComponent()
+        {
+            this.tabControlProcessorChoice = new TabControl();
+            this.tabPage1 = new TabPage();
+            this.tabPage2 = new TabPage();
+            this.listViewProcessorChoice = new ListView();
+            this.splitContainerProcessorChoice = new SplitContainer();
+            this.splitContainerListviewAddress = new SplitContainer();
+            this.textBoxTLBAddress = new TextBox();
+            this.checkBoxTLB = new CheckBox();
+            this.textBoxStartAddress = new TextBox();
+            this.labelStartingAddress = new Label();
+            this.buttonCancel = new Button();
+            this.buttonOK = new Button();
+            this.tabControlProcessorChoice.SuspendLayout();
+            this.splitContainerProcessorChoice.Panel1.SuspendLayout();
+            this.splitContainerProcessorChoice.Panel2.SuspendLayout();
+            this.splitContainerProcessorChoice.SuspendLayout();
+            this.splitContainerListviewAddress.Panel1.SuspendLayout();
+            this.splitContainerListviewAddress.Panel2.SuspendLayout();
+            this.splitContainerListviewAddress.SuspendLayout();
+            this.SuspendLayout();
+            this.tabControlProcessorChoice.Controls.Add((Control)this.tabPage1);
+            this.tabControlProcessorChoice.Controls.Add((Control)this.tabPage2);
+            this.tabControlProcessorChoice.Dock = DockStyle.Top;
+            Size size;
+            SizeF scaleDimensions;
+            Size size20;
+            Point point20;
+            Size size30;
+            Point point30;
+            Size size40;
+            Point point40;
+            Size size2;
+            Point point50;
+            Size size50;
+            Point point70;
+            Size size71;
+            Point point110;
+            Size size111;
+            Point p140;
+            Size size131;
+            Point point160;
+            Size s150;
+            Point p180;
+            Size s190;
+            Padding p200;
+            Point p210;
+            Size s220;
+            Padding p240;
+            Point point250;
+            Size size251;
+            Point point260 = new Point(0, 0);
+            this.tabControlProcessorChoice.Location = point260;
+            this.tabControlProcessorChoice.Name = "tabControlProcessorChoice";
+            this.tabControlProcessorChoice.SelectedIndex = 0;
+            size251 = new Size(478, 24);
+            this.tabControlProcessorChoice.Size = size251;
+            this.tabControlProcessorChoice.TabIndex = 0;
+            this.tabControlProcessorChoice.SelectedIndexChanged += new System.EventHandler(this.tabControlProcessorChoice_SelectedIndexChanged);
+            point250 = new Point(4, 25);
+            this.tabPage1.Location = point250;
+            this.tabPage1.Name = "tabPage1";
+            p240 = new Padding(3);
+            this.tabPage1.Padding = p240;
+            s220 = new Size(470, 0);
+            this.tabPage1.Size = s220;
+            this.tabPage1.TabIndex = 0;
+            this.tabPage1.Text = "tabPage1";
+            this.tabPage1.UseVisualStyleBackColor = true;
+            p210 = new Point(4, 25);
+            this.tabPage2.Location = p210;
+            this.tabPage2.Name = "tabPage2";
+            p200 = new Padding(3);
+            this.tabPage2.Padding = p200;
+            s190 = new Size(470, 0);
+            this.tabPage2.Size = s190;
+            this.tabPage2.TabIndex = 1;
+            this.tabPage2.Text = "tabPage2";
+            this.tabPage2.UseVisualStyleBackColor = true;
+            this.listViewProcessorChoice.Dock = DockStyle.Fill;
+            this.listViewProcessorChoice.FullRowSelect = true;
+            this.listViewProcessorChoice.HeaderStyle = ColumnHeaderStyle.Nonclickable;
+            this.listViewProcessorChoice.HideSelection = false;
+            p180 = new Point(0, 0);
+            this.listViewProcessorChoice.Location = p180;
+            this.listViewProcessorChoice.MultiSelect = false;
+            this.listViewProcessorChoice.Name = "listViewProcessorChoice";
+            s150 = new Size(478, 256);
+            this.listViewProcessorChoice.Size = s150;
+            this.listViewProcessorChoice.TabIndex = 1;
+            this.listViewProcessorChoice.UseCompatibleStateImageBehavior = false;
+            this.splitContainerProcessorChoice.Dock = DockStyle.Fill;
+            point160 = new Point(0, 24);
+            this.splitContainerProcessorChoice.Location = point160;
+            this.splitContainerProcessorChoice.Name = "splitContainerProcessorChoice";
+            this.splitContainerProcessorChoice.Orientation = Orientation.Horizontal;
+            this.splitContainerProcessorChoice.Panel1.Controls.Add((Control)this.splitContainerListviewAddress);
+            this.splitContainerProcessorChoice.Panel2.Controls.Add((Control)this.buttonCancel);
+            this.splitContainerProcessorChoice.Panel2.Controls.Add((Control)this.buttonOK);
+            size131 = new Size(478, 337);
+            this.splitContainerProcessorChoice.Size = size131;
+            this.splitContainerProcessorChoice.SplitterDistance = 300;
+            this.splitContainerProcessorChoice.TabIndex = 2;
+            this.splitContainerListviewAddress.Dock = DockStyle.Fill;
+            p140 = new Point(0, 0);
+            this.splitContainerListviewAddress.Location = p140;
+            this.splitContainerListviewAddress.Name = "splitContainerListviewAddress";
+            this.splitContainerListviewAddress.Orientation = Orientation.Horizontal;
+            this.splitContainerListviewAddress.Panel1.Controls.Add((Control)this.listViewProcessorChoice);
+            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.textBoxTLBAddress);
+            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.checkBoxTLB);
+            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.textBoxStartAddress);
+            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.labelStartingAddress);
+            size111 = new Size(478, 300);
+            this.splitContainerListviewAddress.Size = size111;
+            this.splitContainerListviewAddress.SplitterDistance = 256;
+            this.splitContainerListviewAddress.TabIndex = 2;
+            point110 = new Point(324, 4);
+            this.textBoxTLBAddress.Location = point110;
+            this.textBoxTLBAddress.Name = "textBoxTLBAddress";
+            size71 = new Size(138, 22);
+            this.textBoxTLBAddress.Size = size71;
+            this.textBoxTLBAddress.TabIndex = 3;
+            this.textBoxTLBAddress.Text = "7F000000";
+            this.checkBoxTLB.AutoSize = true;
+            point70 = new Point(262, 4);
+            this.checkBoxTLB.Location = point70;
+            this.checkBoxTLB.Name = "checkBoxTLB";
+            size50 = new Size(56, 21);
+            this.checkBoxTLB.Size = size50;
+            this.checkBoxTLB.TabIndex = 2;
+            this.checkBoxTLB.Text = "TLB";
+            this.checkBoxTLB.UseVisualStyleBackColor = true;
+            this.checkBoxTLB.CheckedChanged += new System.EventHandler(this.checkBoxTLB_CheckedChanged);
+            point50 = new Point(117, 5);
+            this.textBoxStartAddress.Location = point50;
+            this.textBoxStartAddress.Name = "textBoxStartAddress";
+            size2 = new Size(138, 22);
+            this.textBoxStartAddress.Size = size2;
+            this.textBoxStartAddress.TabIndex = 1;
+            this.textBoxStartAddress.Text = "80000000";
+            this.labelStartingAddress.AutoSize = true;
+            point40 = new Point(12, 6);
+            this.labelStartingAddress.Location = point40;
+            this.labelStartingAddress.Name = "labelStartingAddress";
+            size40 = new Size(98, 17);
+            this.labelStartingAddress.Size = size40;
+            this.labelStartingAddress.TabIndex = 0;
+            this.labelStartingAddress.Text = "Start Address:";
+            this.labelStartingAddress.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.buttonCancel.DialogResult = DialogResult.Cancel;
+            point30 = new Point(198, 6);
+            this.buttonCancel.Location = point30;
+            this.buttonCancel.Name = "buttonCancel";
+            size30 = new Size(108, 23);
+            this.buttonCancel.Size = size30;
+            this.buttonCancel.TabIndex = 1;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            point20 = new Point(84, 6);
+            this.buttonOK.Location = point20;
+            this.buttonOK.Name = "buttonOK";
+            size20 = new Size(108, 23);
+            this.buttonOK.Size = size20;
+            this.buttonOK.TabIndex = 0;
+            this.buttonOK.Text = "OK";
+            this.buttonOK.UseVisualStyleBackColor = true;
+            this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
+            this.AcceptButton = (IButtonControl)this.buttonOK;
+            scaleDimensions = new SizeF(8f, 16f);
+            this.AutoScaleDimensions = scaleDimensions;
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.CancelButton = (IButtonControl)this.buttonCancel;
+            size = new Size(478, 361);
+            this.ClientSize = size;
+            this.Controls.Add((Control)this.splitContainerProcessorChoice);
+            this.Controls.Add((Control)this.tabControlProcessorChoice);
+            this.Name = "ProcessorChoiceDlg";
+            this.Text = "Processor";
+            this.tabControlProcessorChoice.ResumeLayout(false);
+            this.splitContainerProcessorChoice.Panel1.ResumeLayout(false);
+            this.splitContainerProcessorChoice.Panel2.ResumeLayout(false);
+            this.splitContainerProcessorChoice.ResumeLayout(false);
+            this.splitContainerListviewAddress.Panel1.ResumeLayout(false);
+            this.splitContainerListviewAddress.Panel2.ResumeLayout(false);
+            this.splitContainerListviewAddress.Panel2.PerformLayout();
+            this.splitContainerListviewAddress.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+
+        /// <summary>
+        /// List items are added in GetprocessorRows order. buttonOK_Click depends on this, because
+        /// it uses the selected item index to pick the row. The first item is preselected so OK
+        /// works without a click.
+        /// </summary>
+        private void SelectedTabChanged()
+        {
+            this.listViewProcessorChoice.Clear();
+            if (this.tabControlProcessorChoice.SelectedIndex != -1)
+            {
+                int num;
+                disassembler.processorRow[] processorRowArray = this.configFile.tab[this.tabControlProcessorChoice.SelectedIndex].GetprocessorRows();
+                for (num = 0; num < processorRowArray.Length; num++)
+                {
+                    disassembler.processorRow processorRow = processorRowArray[num];
+                    this.listViewProcessorChoice.Items.Add(processorRow.name);
+                }
+                if (this.listViewProcessorChoice.Items.Count > 0)
+                    this.listViewProcessorChoice.Items[0].Selected = true;
+            }
+        }
+
+        private void tabControlProcessorChoice_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            this.SelectedTabChanged();
+        }
+
+        /// <summary>
+        /// Creates one tab page per configuration tab, in the same order, so SelectedIndex indexes
+        /// configFile.tab directly.
+        /// </summary>
+        private void LoadTabs()
+        {
+            this.tabControlProcessorChoice.TabPages.Clear();
+            for (int num = 0; num < this.configFile.tab.Count; num++)
+            {
+                this.tabControlProcessorChoice.TabPages.Add(this.configFile.tab[num].name);
+            }
+            this.tabControlProcessorChoice.SelectedIndex = 0;
+            // Called explicitly because SelectedIndexChanged may not fire when the index is
+            // already 0.
+            this.SelectedTabChanged();
+        }
+
+        /// <summary>
+        /// The OK button has no DialogResult of its own, so the dialog closes only when OK is
+        /// assigned here. Assigning None keeps it open so the user can correct the input.
+        /// </summary>
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            if (this.tabControlProcessorChoice.SelectedIndex != -1)
+            {
+                int index;
+                disassembler.tabRow tabRow = this.configFile.tab[this.tabControlProcessorChoice.SelectedIndex];
+                if (this.listViewProcessorChoice.Items.Count == 0 || this.listViewProcessorChoice.SelectedItems.Count == 0)
+                {
+                    MessageBox.Show("No processor selected");
+                    this.DialogResult = DialogResult.None;
+                }
+                else
+                {
+                    index = this.listViewProcessorChoice.SelectedItems[0].Index;
+                    this.processorReturnRow = tabRow.GetprocessorRows()[index];
+                    if (this.textBoxStartAddress.Text != null)
+                    {
+                        try
+                        {
+                            // Up to 8 hex digits are accepted. For example, "80000000" parses to
+                            // int.MinValue and casts to 0x80000000. More digits, an empty field or
+                            // a non-hex character throws and is reported.
+                            this.processorReturnStartAddress = (uint)int.Parse(this.textBoxStartAddress.Text, System.Globalization.NumberStyles.HexNumber);
+                        }
+                        catch (Exception)
+                        {
+                            MessageBox.Show("Invalid start address, must be hex");
+                            this.DialogResult = DialogResult.None;
+                            return;
+                        }
+                    }
+                    // The TLB address is parsed only when the box is checked. Otherwise the
+                    // property keeps its previous value, which is 0 for a new dialog.
+                    if (this.checkBoxTLB.Checked && this.textBoxTLBAddress.Text != null)
+                    {
+                        try
+                        {
+                            this.processorReturnStartAddressTLB = (uint)int.Parse(this.textBoxTLBAddress.Text, System.Globalization.NumberStyles.HexNumber);
+                        }
+                        catch (Exception)
+                        {
+                            MessageBox.Show("Invalid tlb address, must be hex");
+                            this.DialogResult = DialogResult.None;
+                            return;
+                        }
+                    }
+                    this.DialogResult = DialogResult.OK;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Null until OK has been accepted.
+        /// </summary>
+        public disassembler.processorRow ProcessorReturnRow
+        {
+            get
+            {
+                disassembler.processorRow processorRow = this.processorReturnRow;
+                return processorRow;
+            }
+        }
+
+        public uint ProcessorReturnStartAddress
+        {
+            get
+            {
+                uint address = this.processorReturnStartAddress;
+                return address;
+            }
+        }
+
+        public uint ProcessorReturnStartAddressTlb
+        {
+            get
+            {
+                uint address = this.processorReturnStartAddressTLB;
+                return address;
+            }
+        }
+
+        /// <summary>
+        /// The TLB address field is editable only while the checkbox is checked.
+        /// </summary>
+        private void checkBoxTLB_CheckedChanged(object sender, EventArgs e)
+        {
+            CheckBox checkBox = (CheckBox)sender;
+            if (checkBox.Checked)
+            {
+                this.textBoxTLBAddress.Enabled = true;
+            }
+            else
+            {
+                this.textBoxTLBAddress.Enabled = false;
+            }
+        }
+    }
+}

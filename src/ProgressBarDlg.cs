@@ -1,0 +1,199 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Threading;
+using System.Timers;
+
+namespace MIPSDisassembler
+{
+    /// <summary>
+    /// Runs a delegate on a worker thread and polls its progress every 500 ms. The dialog closes
+    /// with OK once the work has finished.
+    /// </summary>
+    public class ProgressBarDlg : Form
+    {
+        private ProgressRunDelegate delegateInstruction;
+        private GetProgressDelegate getProgressDelegate;
+        private UpdateProgressDelegate updateProgressDelegate;
+        private Thread progressRunThread;
+        private System.Timers.Timer timer;
+        private bool completed;
+        private bool error;
+        private ProgressBar progressBar;
+        private Label labelProgress;
+        private Button buttonCancel;
+        private System.ComponentModel.Container components;
+
+        /// <summary>
+        /// Worker thread body. Exceptions are shown and recorded in error. completed is set in
+        /// finally, so the dialog also closes after a failure.
+        /// </summary>
+        private void StartProgressRunThread()
+        {
+            try
+            {
+                this.delegateInstruction();
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show("Error " + (object)exception);
+                this.error = true;
+            }
+            finally
+            {
+                this.completed = true;
+            }
+        }
+
+        /// <summary>
+        /// Runs on the UI thread. The value is truncated to int and must lie within the bar's
+        /// Minimum..Maximum, 0..100 by default. Closing happens on the first tick after completion.
+        /// </summary>
+        private void UpdateProgressBar(float value)
+        {
+            this.progressBar.Value = (int)(double)value;
+            if (this.completed)
+            {
+                this.DialogResult = DialogResult.OK;
+                this.Close();
+            }
+        }
+
+        public ProgressBarDlg(ProgressRunDelegate delegateInstruction, GetProgressDelegate getProgressDelegate)
+        {
+            bool flag = false;
+            try
+            {
+                this.completed = false;
+                this.error = false;
+                this.updateProgressDelegate = new UpdateProgressDelegate(this.UpdateProgressBar);
+                this.delegateInstruction = delegateInstruction;
+                this.getProgressDelegate = getProgressDelegate;
+                // The work starts in the constructor, before the dialog is shown.
+                this.progressRunThread = new Thread(new ThreadStart(this.StartProgressRunThread));
+                this.progressRunThread.Start();
+                this.timer = new System.Timers.Timer(500.0);
+                this.timer.Elapsed += new ElapsedEventHandler(this.TimerElapsed);
+                this.timer.Start();
+                this.InitializeComponent();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        /// <summary>
+        /// System.Timers.Timer raises Elapsed on a thread-pool thread, so the bar update is
+        /// marshalled to the UI thread with Invoke.
+        /// </summary>
+        public void TimerElapsed(object sender, ElapsedEventArgs e)
+        {
+            float value;
+            value = (float)this.getProgressDelegate();
+            object[] objArray;
+            objArray = new object[] { value };
+            this.Invoke(new UpdateProgressDelegate(this.UpdateProgressBar), objArray);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.DisposeComponents();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        private void DisposeComponents()
+        {
+            if (this.components == null)
+                return;
+            System.IDisposable disposable = (System.IDisposable)this.components;
+            if (disposable != null)
+                disposable.Dispose();
+        }
+
+        private void InitializeComponent()
+        {
+            this.progressBar = new ProgressBar();
+            this.labelProgress = new Label();
+            this.buttonCancel = new Button();
+            this.SuspendLayout();
+            Size size;
+            SizeF scaleDimensions;
+            Size size2;
+            Point point20;
+            Size size21;
+            Point point30;
+            Size size31;
+            Point point40;
+            Size size41;
+            Point point50 = new Point(12, 40);
+            this.progressBar.Location = point50;
+            this.progressBar.Name = "progressBar";
+            size41 = new Size(323, 41);
+            this.progressBar.Size = size41;
+            this.progressBar.Step = 1;
+            this.progressBar.TabIndex = 0;
+            this.labelProgress.AutoSize = true;
+            point40 = new Point(13, 10);
+            this.labelProgress.Location = point40;
+            this.labelProgress.Name = "labelProgress";
+            size31 = new Size(65, 17);
+            this.labelProgress.Size = size31;
+            this.labelProgress.TabIndex = 1;
+            this.labelProgress.Text = "Progress";
+            point30 = new Point(79, 88);
+            this.buttonCancel.Location = point30;
+            this.buttonCancel.Name = "buttonCancel";
+            size21 = new Size(169, 28);
+            this.buttonCancel.Size = size21;
+            this.buttonCancel.TabIndex = 2;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
+            scaleDimensions = new SizeF(8f, 16f);
+            this.AutoScaleDimensions = scaleDimensions;
+            this.AutoScaleMode = AutoScaleMode.Font;
+            size2 = new Size(347, 128);
+            this.ClientSize = size2;
+            this.Controls.Add((Control)this.buttonCancel);
+            this.Controls.Add((Control)this.labelProgress);
+            this.Controls.Add((Control)this.progressBar);
+            this.Name = "ProgressBarDlg";
+            this.Text = "Progress";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        /// <summary>
+        /// Exceptions from Abort are ignored. The timer is stopped so no further polls run after
+        /// the dialog closes.
+        /// </summary>
+        private void buttonCancel_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                this.progressRunThread.Abort();
+            }
+            catch (Exception)
+            {
+            }
+            this.timer.Stop();
+            this.timer = null;
+            this.DialogResult = DialogResult.Cancel;
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIPSDisassembler
+{
+    /// <summary>
+    /// Starts a long job that reports its progress through the other delegates.
+    /// </summary>
+    public delegate void ProgressRunDelegate();
+}
