@@ -253,6 +253,19 @@ namespace MIPSDisassembler
             }
         }
 
+        public virtual InstructionType InstrType
+        {
+            get
+            {
+                if (this.instructionDefinition != null)
+                {
+                    return this.instructionDefinition.GetInstructionType();
+                }
+                else
+                    return InstructionType.NORMAL;
+            }
+        }
+
         #endregion
 
         private string name;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Drawing;
 using System.Xml.Serialization;
 using System.Xml;
+using MIPSDisassemblerShared;
 
 namespace MIPSDisassembler
 {
@@ -1878,6 +1879,22 @@ namespace MIPSDisassembler
             return input.Substring(start, stop - start).Replace("\n", "");
         }
 
+        /// <summary>
+        /// A right click on a tab header offers Close Tab for that tab; the menu's Tag carries its
+        /// index to closeToolStripMenuItem_Click.
+        /// </summary>
+        private void tabControlDisassembles_MouseUp(object sender, MouseEventArgs e)
+        {
+            for (int i = 0; i < tabControlDisassembles.TabCount; i++)
+            {
+                if (e.Button == MouseButtons.Right && tabControlDisassembles.GetTabRect(i).Contains(e.Location))
+                {
+                    contextMenuStripTabHeaderRightClick.Tag = i;
+                    contextMenuStripTabHeaderRightClick.Show(tabControlDisassembles, e.Location);
+                }
+            }
+        }
+
         private void closeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
@@ -3104,7 +3121,7 @@ namespace MIPSDisassembler
         {
             if (tabControlDisassembles.SelectedIndex != -1)
             {
-                for (int i = 0; i < tabControlDisassembles.TabCount; i++)
+                for (int i = 0; i < mipsDisassemblerSubroutineControlsList.Count; i++)
                 {
                     if (i == tabControlDisassembles.SelectedIndex)
                     {

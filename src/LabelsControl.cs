@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace MIPSDisassembler
+{
+    /// <summary>
+    /// Lists each named address, with its name. targets holds the list's items by their 8-digit address.
+    /// </summary>
+    public class LabelsControl : UserControl
+    {
+        public ListView listView;
+        public Dictionary<string, ListViewItem> targets = new Dictionary<string, ListViewItem>();
+
+        public LabelsControl()
+        {
+            this.InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            this.listView = new ListView();
+            this.SuspendLayout();
+            this.listView.Dock = DockStyle.Fill;
+            this.listView.FullRowSelect = true;
+            this.listView.HideSelection = false;
+            this.listView.MultiSelect = false;
+            this.listView.Name = "listView";
+            this.listView.View = View.Details;
+            this.listView.Columns.Add("Address", 120);
+            this.listView.Columns.Add("Name", 120);
+            this.Controls.Add((Control)this.listView);
+            this.Name = "LabelsControl";
+            this.Size = new Size(494, 295);
+            this.ResumeLayout(false);
+        }
+    }
+}
