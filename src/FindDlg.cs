@@ -75,13 +75,13 @@ namespace MIPSDisassembler
             this.buttonOK.DialogResult = DialogResult.OK;
             this.buttonOK.Location = new Point(150, 130);
             this.buttonOK.Name = "buttonOK";
-            this.buttonOK.Size = new Size(102, 23);
+            this.buttonOK.Size = new Size(102, 28);
             this.buttonOK.TabIndex = 7;
             this.buttonOK.Text = "OK";
             this.buttonCancel.DialogResult = DialogResult.Cancel;
             this.buttonCancel.Location = new Point(258, 130);
             this.buttonCancel.Name = "buttonCancel";
-            this.buttonCancel.Size = new Size(102, 23);
+            this.buttonCancel.Size = new Size(102, 28);
             this.buttonCancel.TabIndex = 8;
             this.buttonCancel.Text = "Cancel";
             this.AcceptButton = (IButtonControl)this.buttonOK;

@@ -38,13 +38,13 @@ namespace MIPSDisassembler
             this.buttonOK.DialogResult = DialogResult.OK;
             this.buttonOK.Location = new Point(52, 60);
             this.buttonOK.Name = "buttonOK";
-            this.buttonOK.Size = new Size(102, 23);
+            this.buttonOK.Size = new Size(102, 28);
             this.buttonOK.TabIndex = 2;
             this.buttonOK.Text = "OK";
             this.buttonCancel.DialogResult = DialogResult.Cancel;
             this.buttonCancel.Location = new Point(160, 60);
             this.buttonCancel.Name = "buttonCancel";
-            this.buttonCancel.Size = new Size(102, 23);
+            this.buttonCancel.Size = new Size(102, 28);
             this.buttonCancel.TabIndex = 3;
             this.buttonCancel.Text = "Cancel";
             this.AcceptButton = (IButtonControl)this.buttonOK;

@@ -678,6 +678,29 @@ namespace MIPSDisassembler
             {
                 Highlight(mipsDisassemblerControl);
             }
+            else if (IsCommentSpot(mipsDisassemblerControl))
+            {
+                // Enter, Backspace and Delete may have split or joined rows that are already in
+                // setOfLines; any other key changed at most the caret's row.
+                CommitCommentRow(mipsDisassemblerControl, e.KeyCode == Keys.Return || e.KeyCode == Keys.Back || e.KeyCode == Keys.Delete);
+            }
+        }
+
+        /// <summary>
+        /// An edited comment row goes back into setOfLines, and the comments of its address into
+        /// the instruction, so they stay on scrolling and are saved.
+        /// </summary>
+        private void CommitCommentRow(MIPSDisassemblerControlsControl mipsDisassemblerControl, bool rowsChanged)
+        {
+            int line = mipsDisassemblerControl.GetLineFromCharIndex(mipsDisassemblerControl.SelectionStart);
+            int absoluteLine = GetAbsoluteLineNumber(line);
+            List<string> setOfLines = disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines;
+            string row = mipsDisassemblerControl.Lines[line] + "\r\n";
+            if (rowsChanged || row != setOfLines[absoluteLine])
+            {
+                setOfLines[absoluteLine] = row;
+                CommitLineToInstructionArray(absoluteLine, mipsDisassemblerControl);
+            }
         }
 
         /// <summary>
@@ -1916,7 +1939,7 @@ namespace MIPSDisassembler
             // The tooltip only shows for words containing "LB" or "SB".
             if (text.Contains("LB") || text.Contains("SB"))
             {
-                if (!toolTipRichTextBox.Active)
+                if (toolTipRichTextBox.Active)
                 {
                     toolTipRichTextBox.Show(text, mipsDisassemblerControl, (Point)lastLoc);
                 }
@@ -1964,18 +1987,17 @@ namespace MIPSDisassembler
             tabControlDisassembles.TabPages.Remove(tabControlDisassembles.TabPages[tabSelection]);
 
             mipsDisassemblerSubroutineControlsList[tabSelection].listView.DoubleClick -= new EventHandler(DoubleClickListView);
+            // Only the closed tab's panels leave the view pages; the other tabs keep theirs.
+            tabControlViews.TabPages[0].Controls.Remove(mipsDisassemblerSubroutineControlsList[tabSelection]);
             mipsDisassemblerSubroutineControlsList.Remove(mipsDisassemblerSubroutineControlsList[tabSelection]);
-            // Clearing the three view pages also removes the panels of other open tabs. They stay
-            // in their lists but are no longer shown on any page.
-            tabControlViews.TabPages[0].Controls.Clear();
 
             mipsDisassemblerLabelControlsList[tabSelection].listView.DoubleClick -= new EventHandler(DoubleClickListView);
+            tabControlViews.TabPages[1].Controls.Remove(mipsDisassemblerLabelControlsList[tabSelection]);
             mipsDisassemblerLabelControlsList.Remove(mipsDisassemblerLabelControlsList[tabSelection]);
-            tabControlViews.TabPages[1].Controls.Clear();
 
             mipsDisassemblerFindAllControlsList[tabSelection].listView.DoubleClick -= new EventHandler(DoubleClickListView);
+            tabControlViews.TabPages[2].Controls.Remove(mipsDisassemblerFindAllControlsList[tabSelection]);
             mipsDisassemblerFindAllControlsList.Remove(mipsDisassemblerFindAllControlsList[tabSelection]);
-            tabControlViews.TabPages[2].Controls.Clear();
 
             if (tabSelection > 0)
             {
@@ -1985,6 +2007,7 @@ namespace MIPSDisassembler
             {
                 tabControlDisassembles.SelectedIndex = 0;
             }
+            SwitchTabs();
 
             GC.Collect();
         }
@@ -2435,7 +2458,7 @@ namespace MIPSDisassembler
                 firstLine++;
 
                 int lastLine = midLine + 1;
-                if(lastLine >= disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.Count-1)
+                if(lastLine > disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.Count-1)
                 {
                     return;
                 }
@@ -2468,9 +2491,9 @@ namespace MIPSDisassembler
                     if (poundAddressOffset != -1)
                     {
                         // The trailing CRLF is dropped by taking everything after '#' except the
-                        // last character. The Replace then removes any leftover CRLF.
+                        // last character, the LF. The Replace then removes the CR left before it.
                         string comment = line.Substring(poundAddressOffset + 1, line.Length - (poundAddressOffset + 2));
-                        comment = comment.Replace("\r\n", "");
+                        comment = comment.Replace("\r\n", "").Replace("\r", "");
                         comments.Add(comment);
                     }
                 }
@@ -2491,15 +2514,16 @@ namespace MIPSDisassembler
         /// <summary>
         /// Maps a visible row to an index in setOfLines. Normally this is the scroll value plus the
         /// row. When the view is pinned at the end, DrawRichTextBoxData has shifted the window to
-        /// Count - numberLines, and the mapping follows it. For example, with Count 100,
-        /// numberLines 20 and scroll value 95, row 3 maps to 83, not 98.
+        /// Count - numberLines, or to 0 when fewer lines than fit on screen, and the mapping follows
+        /// it. For example, with Count 100, numberLines 20 and scroll value 95, row 3 maps to 83,
+        /// not 98.
         /// </summary>
         private int GetAbsoluteLineNumber(int lineNumber)
         {
             int absoluteLine = mipsDisassemblerJoinedControlsList[tabControlDisassembles.SelectedIndex].vScrollBar.Value + lineNumber;
             if (mipsDisassemblerJoinedControlsList[tabControlDisassembles.SelectedIndex].vScrollBar.Value >= (disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.Count - numberLines))
             {
-                absoluteLine = disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.Count - numberLines + lineNumber;
+                absoluteLine = Math.Max(0, disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.Count - numberLines) + lineNumber;
             }
 
             return absoluteLine;
@@ -3169,6 +3193,7 @@ namespace MIPSDisassembler
             mipsDisassemblerControl = (MIPSDisassemblerControlsControl)toolStripMenuItem.GetCurrentParent().Tag;
 
             mipsDisassemblerControl.Cut();
+            CommitCommentRow(mipsDisassemblerControl, false);
         }
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -3198,6 +3223,7 @@ namespace MIPSDisassembler
                     if (mipsDisassemblerControl.SelectionStart != -1)
                     {
                         mipsDisassemblerControl.SelectedText = text;
+                        CommitCommentRow(mipsDisassemblerControl, false);
                     }
                 }
             }
