@@ -212,6 +212,98 @@ public class FormDriver
     }
 
     /// <summary>
+    /// A key as the listing takes it: its KeyDown handler, then, where that lets the key through,
+    /// what the text box itself does with it, then its KeyUp handler. Returns whether the key went
+    /// through.
+    /// </summary>
+    public bool Press(Keys keyData, Action textBox = null)
+    {
+        KeyEventArgs down = new KeyEventArgs(keyData);
+        Call("KeyDown", Listing, down);
+        if (!down.SuppressKeyPress && textBox != null)
+        {
+            textBox();
+        }
+        Call("KeyUp", Listing, new KeyEventArgs(keyData));
+        return !down.SuppressKeyPress;
+    }
+
+    /// <summary>
+    /// Types letters, digits and spaces; the text box inserts each one the listing lets through.
+    /// </summary>
+    public void Type(string text)
+    {
+        foreach (char c in text)
+        {
+            Press((Keys)char.ToUpperInvariant(c), () => Listing.SelectedText = c.ToString());
+        }
+    }
+
+    /// <summary>
+    /// The first row on the page that starts with prefix.
+    /// </summary>
+    public int Row(string prefix)
+    {
+        string[] lines = Listing.Lines;
+        for (int i = 0; i < lines.Length; i++)
+        {
+            if (lines[i].StartsWith(prefix))
+            {
+                return i;
+            }
+        }
+        throw new Exception("No row " + prefix + " on the page: " + string.Join("|", lines));
+    }
+
+    public void CaretAtEnd(string prefix)
+    {
+        int row = Row(prefix);
+        Listing.Select(Listing.GetFirstCharIndexFromLine(row) + Listing.Lines[row].Length, 0);
+    }
+
+    /// <summary>
+    /// A click on the listing at the given column of the row: the text box puts the caret there,
+    /// then the form's mouse handler runs, which opens the context menu for a right click.
+    /// </summary>
+    public void ClickRow(string prefix, int column, MouseButtons button)
+    {
+        int index = Listing.GetFirstCharIndexFromLine(Row(prefix)) + column;
+        System.Drawing.Point point = Listing.GetPositionFromCharIndex(index);
+        if (button == MouseButtons.Left || index < Listing.SelectionStart || index >= Listing.SelectionStart + Listing.SelectionLength)
+        {
+            Listing.Select(index, 0);
+        }
+        Call("MouseClickDisassemblerEvent", Listing, new MouseEventArgs(button, 1, point.X + 1, point.Y + 3, 0));
+    }
+
+    /// <summary>
+    /// Clicks an item of the listing's context menu, as a click on the menu would.
+    /// </summary>
+    public void Menu(string menuItem)
+    {
+        ToolStripMenuItem item = Get<ToolStripMenuItem>(menuItem);
+        Assert.True(item.Available, menuItem + " is not offered");
+        item.PerformClick();
+        Get<ContextMenuStrip>("contextMenuStripRichTextBox").Close();
+    }
+
+    public string TopRow
+    {
+        get
+        {
+            return Listing.Lines[0];
+        }
+    }
+
+    public VScrollBar ScrollBar
+    {
+        get
+        {
+            return Get<List<MIPSDisassemblerJoinedControl>>("mipsDisassemblerJoinedControlsList")[Tabs.SelectedIndex].vScrollBar;
+        }
+    }
+
+    /// <summary>
     /// File > New Disassembly with the MIPS32 processor, the start address and the image; then
     /// the given number of message boxes is answered.
     /// </summary>
@@ -234,6 +326,35 @@ public class FormDriver
     public static void Press(Form dialog, string field)
     {
         ((Button)dialog.GetType().GetField(field, Members).GetValue(dialog)).PerformClick();
+    }
+
+    /// <summary>
+    /// How many pixels of the colour the listing shows on screen now.
+    /// </summary>
+    public int PixelsOnScreen(System.Drawing.Color color)
+    {
+        Listing.FindForm().Refresh();
+        Application.DoEvents();
+        System.Drawing.Rectangle area = Listing.FindForm().Bounds;
+        using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(area.Width, area.Height))
+        {
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                graphics.CopyFromScreen(area.Location, System.Drawing.Point.Empty, area.Size);
+            }
+            int count = 0;
+            for (int x = 0; x < bitmap.Width; x++)
+            {
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+                    {
+                        count++;
+                    }
+                }
+            }
+            return count;
+        }
     }
 
     /// <summary>
@@ -273,4 +394,17 @@ public class FormDriver
         0x00000000, // 8000002C NOP
         0x00000000  // 80000030 NOP
     };
+
+    /// <summary>
+    /// Program followed by enough NOPs that its rows are not on the listing's last page.
+    /// </summary>
+    public static uint[] LongProgram
+    {
+        get
+        {
+            uint[] words = new uint[Program.Length + 40];
+            Program.CopyTo(words, 0);
+            return words;
+        }
+    }
 }
