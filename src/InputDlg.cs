@@ -108,7 +108,7 @@ namespace MIPSDisassembler
             point50 = new Point(52, 97);
             this.buttonOK.Location = point50;
             this.buttonOK.Name = "buttonOK";
-            size40 = new Size(102, 23);
+            size40 = new Size(102, 28);
             this.buttonOK.Size = size40;
             this.buttonOK.TabIndex = 3;
             this.buttonOK.Text = "OK";
@@ -117,7 +117,7 @@ namespace MIPSDisassembler
             point40 = new Point(160, 97);
             this.buttonCancel.Location = point40;
             this.buttonCancel.Name = "buttonCancel";
-            size2 = new Size(102, 23);
+            size2 = new Size(102, 28);
             this.buttonCancel.Size = size2;
             this.buttonCancel.TabIndex = 4;
             this.buttonCancel.Text = "Cancel";

@@ -3145,6 +3145,7 @@ namespace MIPSDisassembler
         {
             if (tabControlDisassembles.SelectedIndex != -1)
             {
+                // Mono raises SelectedIndexChanged while a tab page is added, before its lists are.
                 for (int i = 0; i < mipsDisassemblerSubroutineControlsList.Count; i++)
                 {
                     if (i == tabControlDisassembles.SelectedIndex)

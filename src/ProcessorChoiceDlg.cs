@@ -231,7 +231,7 @@ namespace MIPSDisassembler
             point30 = new Point(198, 6);
             this.buttonCancel.Location = point30;
             this.buttonCancel.Name = "buttonCancel";
-            size30 = new Size(108, 23);
+            size30 = new Size(108, 28);
             this.buttonCancel.Size = size30;
             this.buttonCancel.TabIndex = 1;
             this.buttonCancel.Text = "Cancel";
@@ -239,7 +239,7 @@ namespace MIPSDisassembler
             point20 = new Point(84, 6);
             this.buttonOK.Location = point20;
             this.buttonOK.Name = "buttonOK";
-            size20 = new Size(108, 23);
+            size20 = new Size(108, 28);
             this.buttonOK.Size = size20;
             this.buttonOK.TabIndex = 0;
             this.buttonOK.Text = "OK";
