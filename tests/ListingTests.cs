@@ -25,7 +25,7 @@ public class ListingTests
 
             driver.CaretAtEnd("80000004:");
             driver.Type("saves ra");
-            Assert.True(driver.Press(Keys.Return) == false);
+            Assert.False(driver.Press(Keys.Return));
             driver.Type("for the call");
             Assert.Equal(new[] { "saves ra", "for the call" }, sw.Comment);
 
