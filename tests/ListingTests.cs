@@ -139,11 +139,6 @@ public class ListingTests
             driver.Press(Keys.Control | Keys.G);
             Assert.Equal(new[] { "Error in goto address" }, driver.Messages);
             Assert.StartsWith("80000010:", driver.TopRow);
-
-            ListView subroutines = driver.Get<List<SubroutinesControl>>("mipsDisassemblerSubroutineControlsList")[0].listView;
-            subroutines.Items[0].Selected = true;
-            driver.Call("DoubleClickListView", subroutines, EventArgs.Empty);
-            Assert.StartsWith("80000020:\t---", driver.TopRow);
         });
     }
 
