@@ -303,7 +303,7 @@ namespace MIPSDisassembler
         {
             int poundAddressOffset = -1;
 
-            for (int i = 0; i < length; i++)
+            for (int i = 0; i < length && i < text.Length; i++)
             {
                 if (text.Substring(i, 1) == "#")
                 {
@@ -623,9 +623,12 @@ namespace MIPSDisassembler
                         mipsDisassemblerControl.Select(secondLinePlus1Next-1, secondStringPound + 2);
                         mipsDisassemblerControl.SelectedText = "";
                         
+                        // The row's index is taken before the removal: when the view is pinned at
+                        // the end, the shorter list would map the row to the one above it.
+                        int absoluteStartLine = GetAbsoluteLineNumber(startLine);
                         disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines.RemoveAt(GetAbsoluteLineNumber(startLine+1));
                         
-                        disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines[GetAbsoluteLineNumber(startLine)] =
+                        disassemblyContentsArray[tabControlDisassembles.SelectedIndex].setOfLines[absoluteStartLine] =
                             GetStringFromLine(startLine, mipsDisassemblerControl);
                         mipsDisassemblerJoinedControlsList[tabControlDisassembles.SelectedIndex].vScrollBar.Value =
                             mipsDisassemblerJoinedControlsList[tabControlDisassembles.SelectedIndex].vScrollBar.Value;

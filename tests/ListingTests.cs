@@ -69,6 +69,15 @@ public class ListingTests
             driver.CaretAtEnd("80000008:");
             driver.Press(Keys.Control | Keys.V);
             Assert.Equal(new[] { "onetwo" }, driver.Contents.instructions[2].Comment);
+
+            // Four named callers make a reference row longer than the 100 characters read for a row.
+            driver.NewDisassembly(FormDriver.Image(0x0C000008, 0, 0x0C00000A, 0, 0x0C00000C, 0, 0x0C00000E, 0,
+                0x0C000010, 0, 0x0C000010, 0, 0x0C000010, 0, 0x0C000010, 0, 0x03E00008, 0), "80000000");
+            driver.Press(Keys.Control | Keys.End);
+            driver.CaretAtEnd("80000040:\t.XREF");
+            page = driver.Listing.Text;
+            driver.Type("x");
+            Assert.Equal(page, driver.Listing.Text);
         });
     }
 
@@ -309,6 +318,18 @@ public class ListingTests
             driver.CaretAtEnd("800000D0:");
             driver.Type("last");
             Assert.Equal(new[] { "last" }, driver.Contents.instructions[52].Comment);
+            driver.Press(Keys.Control | Keys.End);
+            driver.CaretAtEnd("800000D0:");
+            driver.Press(Keys.Return);
+            driver.Type("more");
+            driver.Press(Keys.Control | Keys.End);
+            List<string> joined = new List<string>(driver.Contents.setOfLines);
+            int row = joined.IndexOf("800000D0:\t00000000\tNOP\t#last\r\n");
+            joined[row] = "800000D0:\t00000000\tNOP\t#lastmore\r\n";
+            joined.RemoveAt(row + 1);
+            driver.CaretAtEnd("800000D0:");
+            driver.Press(Keys.Delete);
+            Assert.Equal(joined, driver.Contents.setOfLines);
 
             driver.NewDisassembly(tiny, "80000000");
             driver.CaretAtEnd("80000004:");
