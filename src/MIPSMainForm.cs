@@ -3074,7 +3074,7 @@ namespace MIPSDisassembler
                 // instruction-set name. The first match in any tab is used.
                 disassembler.processorRow processor = null;
                
-                    for (int i = 0; i < configFile.tab.Count; i++)
+                    for (int i = 0; null == processor && i < configFile.tab.Count; i++)
                     {
                         disassembler.processorRow[] processors = configFile.tab[i].GetprocessorRows();
                         for (int j = 0; j < processors.Length; j++)
@@ -3116,10 +3116,14 @@ namespace MIPSDisassembler
                             for (int i = 0; i < disassembleSerialized.instructions.Count; i++)
                             {
                                 int j;
-                                // Each saved address must fall inside the reloaded images.
-                                // Otherwise GetInstruction returns null.
+                                // GetInstruction returns null for a saved address outside the
+                                // reloaded images, as when an image has shrunk; it is skipped.
                                 uint address = uint.Parse(disassembleSerialized.instructions[i].address, System.Globalization.NumberStyles.HexNumber);
                                 IInstruction instructionSet2 = GetInstruction(disassemblyContents, address);
+                                if (null == instructionSet2)
+                                {
+                                    continue;
+                                }
                                 if (disassembleSerialized.instructions[i].comments == null)
                                 {
                                     instructionSet2.Comment = null;
