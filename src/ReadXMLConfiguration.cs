@@ -16,8 +16,9 @@ namespace MIPSDisassembler
             disassembler disassembler;
             List<disassembler.processorRow> list;
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(disassembler));
-            // FileMode.Open throws if the file does not exist.
-            using (FileStream fileStream = new FileStream(filename, FileMode.Open))
+            // FileMode.Open throws if the file does not exist. The file is only read, so it may
+            // be read-only.
+            using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 disassembler = xmlSerializer.Deserialize((Stream)fileStream) as disassembler;
             }

@@ -18,7 +18,13 @@ public class StartAndNewDisassemblyTests
         FormDriver.Run(driver =>
         {
             driver.AnswerMessage();
-            disassembler configuration = ReadXMLConfiguration.ReadDisassembler(path);
+            disassembler configuration;
+            // Held by a reader that shares it for reading only: like a read-only file, it can
+            // then only be opened to read.
+            using (File.OpenRead(path))
+            {
+                configuration = ReadXMLConfiguration.ReadDisassembler(path);
+            }
 
             Assert.Equal("MIPS", configuration.tab[0].name);
             disassembler.processorRow row = Assert.Single(configuration.tab[0].GetprocessorRows());
@@ -86,6 +92,7 @@ public class StartAndNewDisassemblyTests
             Assert.Equal(0, driver.Tabs.SelectedIndex);
         });
     }
+
 }
 
 public static class ListViewExtensions
