@@ -25,14 +25,18 @@ namespace MIPSDisassembler
         private System.ComponentModel.Container components;
 
         /// <summary>
-        /// Worker thread body. Exceptions are shown and recorded in error. completed is set in
-        /// finally, so the dialog also closes after a failure.
+        /// Worker thread body. Exceptions, save Cancel's abort, are shown and recorded in error.
+        /// completed is set in finally, so the dialog also closes after a failure.
         /// </summary>
         private void StartProgressRunThread()
         {
             try
             {
                 this.delegateInstruction();
+            }
+            catch (ThreadAbortException)
+            {
+                // Cancel aborts the thread; that is no error.
             }
             catch (Exception exception)
             {
@@ -91,6 +95,11 @@ namespace MIPSDisassembler
         /// </summary>
         public void TimerElapsed(object sender, ElapsedEventArgs e)
         {
+            // This tick closes the dialog, so it is the last one.
+            if (this.completed)
+            {
+                ((System.Timers.Timer)sender).Stop();
+            }
             float value;
             value = (float)this.getProgressDelegate();
             object[] objArray;

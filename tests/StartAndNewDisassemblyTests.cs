@@ -93,6 +93,19 @@ public class StartAndNewDisassemblyTests
         });
     }
 
+    [Fact]
+    public void TheProgressDialogStopsPollingOnceTheWorkIsDone()
+    {
+        FormDriver.Run(driver =>
+        {
+            int polls = 0;
+            ProgressBarDlg dialog = new ProgressBarDlg(delegate { }, delegate { polls++; return 100f; });
+            Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            int closed = polls;
+            System.Threading.Thread.Sleep(1200);
+            Assert.Equal(closed, polls);
+        });
+    }
 }
 
 public static class ListViewExtensions
