@@ -30,7 +30,7 @@ namespace MIPSDisassembler
             this.listView.View = View.Details;
             this.listView.Columns.Add("Address", 120);
             this.listView.Columns.Add("Line", 400);
-            this.Controls.Add((Control)this.listView);
+            this.Controls.Add(this.listView);
             this.Name = "FindAllControl";
             this.Size = new Size(494, 295);
             this.ResumeLayout(false);

@@ -56,11 +56,8 @@ namespace MIPSDisassembler
 
         private void DisposeComponents()
         {
-            if (this.components == null)
-                return;
-            System.IDisposable disposable = (System.IDisposable)this.components;
-            if (disposable != null)
-                disposable.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         private void InitializeComponent()
@@ -101,16 +98,16 @@ namespace MIPSDisassembler
             this.buttonCancel.TabIndex = 4;
             this.buttonCancel.Text = "Cancel";
             this.buttonCancel.UseVisualStyleBackColor = true;
-            this.AcceptButton = (IButtonControl)this.buttonOK;
+            this.AcceptButton = this.buttonOK;
             this.AutoScaleDimensions = new SizeF(8f, 16f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = (IButtonControl)this.buttonCancel;
+            this.CancelButton = this.buttonCancel;
             this.ClientSize = new Size(320, 141);
-            this.Controls.Add((Control)this.buttonCancel);
-            this.Controls.Add((Control)this.buttonOK);
-            this.Controls.Add((Control)this.textBoxValue);
-            this.Controls.Add((Control)this.labelValue);
-            this.Controls.Add((Control)this.labelDescription);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.buttonOK);
+            this.Controls.Add(this.textBoxValue);
+            this.Controls.Add(this.labelValue);
+            this.Controls.Add(this.labelDescription);
             this.Name = "InputDlg";
             this.Text = "Input Dialog";
             this.ResumeLayout(false);

@@ -29,7 +29,7 @@ namespace MIPSDisassembler
             this.listView.View = View.Details;
             this.listView.Columns.Add("Address", 120);
             this.listView.Columns.Add("Name", 120);
-            this.Controls.Add((Control)this.listView);
+            this.Controls.Add(this.listView);
             this.Name = "LabelsControl";
             this.Size = new Size(494, 295);
             this.ResumeLayout(false);

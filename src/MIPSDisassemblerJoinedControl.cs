@@ -28,8 +28,8 @@ namespace MIPSDisassembler
             this.vScrollBar.Dock = DockStyle.Right;
             this.vScrollBar.Name = "vScrollBar";
             this.vScrollBar.TabIndex = 1;
-            this.Controls.Add((Control)this.mipsDisassemblerControls);
-            this.Controls.Add((Control)this.vScrollBar);
+            this.Controls.Add(this.mipsDisassemblerControls);
+            this.Controls.Add(this.vScrollBar);
             this.Name = "MIPSDisassemblerJoinedControl";
             this.Size = new Size(998, 384);
             this.ResumeLayout(false);

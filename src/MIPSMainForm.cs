@@ -1719,7 +1719,7 @@ namespace MIPSDisassembler
                     currentAddress < (disassemblyContents.binaryData[i].startAddress + disassemblyContents.binaryData[i].binarySize); currentAddress += 4)
                 {
                     IInstruction instruction = GetInstruction(disassemblyContents, currentAddress);
-                        if (!labelsControl.targets.ContainsKey(instruction.Address.ToString("X8")) && instruction.Name != (string)null && instruction.Name != "")
+                        if (!labelsControl.targets.ContainsKey(instruction.Address.ToString("X8")) && instruction.Name != null && instruction.Name != "")
                         {
                             ListViewItem item = new ListViewItem(instruction.Address.ToString("X8"));
                             item.SubItems.Add(instruction.Name);

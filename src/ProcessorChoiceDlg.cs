@@ -69,11 +69,8 @@ namespace MIPSDisassembler
 
         private void DisposeComponents()
         {
-            if (this.components == null)
-                return;
-            System.IDisposable disposable = (System.IDisposable)this.components;
-            if (disposable != null)
-                disposable.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         private void InitializeComponent()
@@ -98,8 +95,8 @@ namespace MIPSDisassembler
             this.splitContainerListviewAddress.Panel2.SuspendLayout();
             this.splitContainerListviewAddress.SuspendLayout();
             this.SuspendLayout();
-            this.tabControlProcessorChoice.Controls.Add((Control)this.tabPage1);
-            this.tabControlProcessorChoice.Controls.Add((Control)this.tabPage2);
+            this.tabControlProcessorChoice.Controls.Add(this.tabPage1);
+            this.tabControlProcessorChoice.Controls.Add(this.tabPage2);
             this.tabControlProcessorChoice.Dock = DockStyle.Top;
             this.tabControlProcessorChoice.Location = new Point(0, 0);
             this.tabControlProcessorChoice.Name = "tabControlProcessorChoice";
@@ -135,9 +132,9 @@ namespace MIPSDisassembler
             this.splitContainerProcessorChoice.Location = new Point(0, 24);
             this.splitContainerProcessorChoice.Name = "splitContainerProcessorChoice";
             this.splitContainerProcessorChoice.Orientation = Orientation.Horizontal;
-            this.splitContainerProcessorChoice.Panel1.Controls.Add((Control)this.splitContainerListviewAddress);
-            this.splitContainerProcessorChoice.Panel2.Controls.Add((Control)this.buttonCancel);
-            this.splitContainerProcessorChoice.Panel2.Controls.Add((Control)this.buttonOK);
+            this.splitContainerProcessorChoice.Panel1.Controls.Add(this.splitContainerListviewAddress);
+            this.splitContainerProcessorChoice.Panel2.Controls.Add(this.buttonCancel);
+            this.splitContainerProcessorChoice.Panel2.Controls.Add(this.buttonOK);
             this.splitContainerProcessorChoice.Size = new Size(478, 337);
             this.splitContainerProcessorChoice.SplitterDistance = 300;
             this.splitContainerProcessorChoice.TabIndex = 2;
@@ -145,11 +142,11 @@ namespace MIPSDisassembler
             this.splitContainerListviewAddress.Location = new Point(0, 0);
             this.splitContainerListviewAddress.Name = "splitContainerListviewAddress";
             this.splitContainerListviewAddress.Orientation = Orientation.Horizontal;
-            this.splitContainerListviewAddress.Panel1.Controls.Add((Control)this.listViewProcessorChoice);
-            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.textBoxTLBAddress);
-            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.checkBoxTLB);
-            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.textBoxStartAddress);
-            this.splitContainerListviewAddress.Panel2.Controls.Add((Control)this.labelStartingAddress);
+            this.splitContainerListviewAddress.Panel1.Controls.Add(this.listViewProcessorChoice);
+            this.splitContainerListviewAddress.Panel2.Controls.Add(this.textBoxTLBAddress);
+            this.splitContainerListviewAddress.Panel2.Controls.Add(this.checkBoxTLB);
+            this.splitContainerListviewAddress.Panel2.Controls.Add(this.textBoxStartAddress);
+            this.splitContainerListviewAddress.Panel2.Controls.Add(this.labelStartingAddress);
             this.splitContainerListviewAddress.Size = new Size(478, 300);
             this.splitContainerListviewAddress.SplitterDistance = 256;
             this.splitContainerListviewAddress.TabIndex = 2;
@@ -192,13 +189,13 @@ namespace MIPSDisassembler
             this.buttonOK.Text = "OK";
             this.buttonOK.UseVisualStyleBackColor = true;
             this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
-            this.AcceptButton = (IButtonControl)this.buttonOK;
+            this.AcceptButton = this.buttonOK;
             this.AutoScaleDimensions = new SizeF(8f, 16f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = (IButtonControl)this.buttonCancel;
+            this.CancelButton = this.buttonCancel;
             this.ClientSize = new Size(478, 361);
-            this.Controls.Add((Control)this.splitContainerProcessorChoice);
-            this.Controls.Add((Control)this.tabControlProcessorChoice);
+            this.Controls.Add(this.splitContainerProcessorChoice);
+            this.Controls.Add(this.tabControlProcessorChoice);
             this.Name = "ProcessorChoiceDlg";
             this.Text = "Processor";
             this.tabControlProcessorChoice.ResumeLayout(false);

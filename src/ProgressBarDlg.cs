@@ -40,7 +40,7 @@ namespace MIPSDisassembler
             }
             catch (Exception exception)
             {
-                MessageBox.Show("Error " + (object)exception);
+                MessageBox.Show("Error " + exception);
                 this.error = true;
             }
             finally
@@ -55,7 +55,7 @@ namespace MIPSDisassembler
         /// </summary>
         private void UpdateProgressBar(float value)
         {
-            this.progressBar.Value = (int)(double)value;
+            this.progressBar.Value = (int)value;
             if (this.completed)
             {
                 this.DialogResult = DialogResult.OK;
@@ -126,11 +126,8 @@ namespace MIPSDisassembler
 
         private void DisposeComponents()
         {
-            if (this.components == null)
-                return;
-            System.IDisposable disposable = (System.IDisposable)this.components;
-            if (disposable != null)
-                disposable.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         private void InitializeComponent()
@@ -160,9 +157,9 @@ namespace MIPSDisassembler
             this.AutoScaleDimensions = new SizeF(8f, 16f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(347, 128);
-            this.Controls.Add((Control)this.buttonCancel);
-            this.Controls.Add((Control)this.labelProgress);
-            this.Controls.Add((Control)this.progressBar);
+            this.Controls.Add(this.buttonCancel);
+            this.Controls.Add(this.labelProgress);
+            this.Controls.Add(this.progressBar);
             this.Name = "ProgressBarDlg";
             this.Text = "Progress";
             this.ResumeLayout(false);

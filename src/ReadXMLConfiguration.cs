@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Xml.Serialization;
 using System.Windows.Forms;
@@ -20,7 +19,7 @@ namespace MIPSDisassembler
             // be read-only.
             using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
-                disassembler = xmlSerializer.Deserialize((Stream)fileStream) as disassembler;
+                disassembler = xmlSerializer.Deserialize(fileStream) as disassembler;
             }
             // If either table is missing, the user is told and the unfiltered object is still
             // returned.
@@ -28,7 +27,7 @@ namespace MIPSDisassembler
             {
                 // Rows that fail activation are only collected here. They are removed after all
                 // tabs have been scanned, so the table does not change while it is being walked.
-                list = new List<disassembler.processorRow>((IEnumerable<disassembler.processorRow>)new List<disassembler.processorRow>());
+                list = new List<disassembler.processorRow>();
                 for (int i = 0; i < disassembler.tab.Count; i++)
                 {
                     disassembler.processorRow[] processorRows = disassembler.tab[i].GetprocessorRows();
@@ -36,7 +35,7 @@ namespace MIPSDisassembler
                     {
                         disassembler.processorRow row = processorRows[j];
                         // A null result means the row's DLL or class could not be loaded.
-                        if ((object)DisassemblerSharedFunctions.ActivateInstructionSet(row.DLL, row._class) == null)
+                        if (DisassemblerSharedFunctions.ActivateInstructionSet(row.DLL, row._class) == null)
                         {
                             list.Add(row);
                         }
@@ -44,7 +43,7 @@ namespace MIPSDisassembler
                 }
                 foreach (disassembler.processorRow item in list)
                 {
-                    disassembler.processor.Rows.Remove((DataRow)item);
+                    disassembler.processor.Rows.Remove(item);
                 }
             }
             else

@@ -53,11 +53,8 @@ namespace MIPSDisassembler
 
         private void DisposeComponents()
         {
-            if (this.components == null)
-                return;
-            System.IDisposable disposable = (System.IDisposable)this.components;
-            if (disposable != null)
-                disposable.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         private void InitializeComponent()
@@ -67,8 +64,8 @@ namespace MIPSDisassembler
             this.tabPage2 = new TabPage();
             this.tabControlResults.SuspendLayout();
             this.SuspendLayout();
-            this.tabControlResults.Controls.Add((Control)this.tabPage1);
-            this.tabControlResults.Controls.Add((Control)this.tabPage2);
+            this.tabControlResults.Controls.Add(this.tabPage1);
+            this.tabControlResults.Controls.Add(this.tabPage2);
             this.tabControlResults.Dock = DockStyle.Fill;
             this.tabControlResults.Location = new Point(0, 0);
             this.tabControlResults.Name = "tabControlResults";
@@ -91,7 +88,7 @@ namespace MIPSDisassembler
             this.tabPage2.UseVisualStyleBackColor = true;
             this.AutoScaleDimensions = new SizeF(8f, 16f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.Controls.Add((Control)this.tabControlResults);
+            this.Controls.Add(this.tabControlResults);
             this.Name = "ResultsWindowControl";
             this.Size = new Size(416, 318);
             this.tabControlResults.ResumeLayout(false);

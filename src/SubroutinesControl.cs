@@ -31,7 +31,7 @@ namespace MIPSDisassembler
             this.listView.Columns.Add("Address", 120);
             this.listView.Columns.Add("Name", 120);
             this.listView.Columns.Add("Exits", 120);
-            this.Controls.Add((Control)this.listView);
+            this.Controls.Add(this.listView);
             this.Name = "SubroutinesControl";
             this.Size = new Size(494, 295);
             this.ResumeLayout(false);
