@@ -1,9 +1,6 @@
 namespace MIPSDisassembler {
     using System;
-    using System.CodeDom.Compiler;
     using System.Collections.Generic;
-    using System.Runtime;
-    using System.Runtime.Versioning;
     using MIPSDisassemblerShared;
     
     /// <summary>

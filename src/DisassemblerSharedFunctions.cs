@@ -17,13 +17,13 @@ namespace MIPSDisassembler
                 System.Runtime.Remoting.ObjectHandle handle =
                         System.Activator.CreateInstance(DLL, _class);
                 // A class that does not implement IInstructionSet throws here and is caught below.
-                IInstructionSet Is = (IInstructionSet)handle.Unwrap();
-                if (Is == null)
+                IInstructionSet instructionSet = (IInstructionSet)handle.Unwrap();
+                if (instructionSet == null)
                 {
                     MessageBox.Show("Error processing " + (DLL + "," + _class), "Error loading");
                     return null;
                 }
-                return Is;
+                return instructionSet;
             }
             catch (Exception e)
             {

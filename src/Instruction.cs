@@ -88,10 +88,10 @@ namespace MIPSDisassembler
                 {
                     // Parse fills this array. Its size comes from the definition, and each read
                     // gets a fresh one.
-                    object[] InstrDefResults = new object[instructionDefinition.GetCountInstrResults()];
+                    object[] instrDefResults = new object[instructionDefinition.GetCountInstrResults()];
 
                     // target is passed by ref, so reading the text may overwrite Target.
-                    return instructionDefinition.Parse(this.address, this.instructionRaw, null, ref this.target, ref InstrDefResults);
+                    return instructionDefinition.Parse(this.address, this.instructionRaw, null, ref this.target, ref instrDefResults);
                 }
                 else
                 {
@@ -122,8 +122,8 @@ namespace MIPSDisassembler
                     // Passing a list makes Parse collect register names into it; the other getters
                     // pass null.
                     List<string> registers = new List<string>();
-                    object[] InstrDefResults = new object[instructionDefinition.GetCountInstrResults()];
-                    instructionDefinition.Parse(this.address, this.instructionRaw, registers, ref this.target, ref InstrDefResults);
+                    object[] instrDefResults = new object[instructionDefinition.GetCountInstrResults()];
+                    instructionDefinition.Parse(this.address, this.instructionRaw, registers, ref this.target, ref instrDefResults);
                     return registers;
                 }
                 else
@@ -179,11 +179,11 @@ namespace MIPSDisassembler
             {
                 if (instructionDefinition != null)
                 {
-                    object[] InstrDefResults = new object[instructionDefinition.GetCountInstrResults()];
+                    object[] instrDefResults = new object[instructionDefinition.GetCountInstrResults()];
                     // This parses again on every read, so a caller that needs several results
                     // should keep the returned array.
-                    instructionDefinition.Parse(this.address, this.instructionRaw, null, ref this.target, ref InstrDefResults);
-                    return InstrDefResults;
+                    instructionDefinition.Parse(this.address, this.instructionRaw, null, ref this.target, ref instrDefResults);
+                    return instrDefResults;
                 }
                 else
                 {

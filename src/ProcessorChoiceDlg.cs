@@ -16,10 +16,10 @@ namespace MIPSDisassembler
         private TextBox textBoxStartAddress;
         private Label labelStartingAddress;
         private disassembler.processorRow processorReturnRow;
-        public CheckBox checkBoxTLB;
         /// <summary>
         /// Public so the caller can check whether ProcessorReturnStartAddressTlb applies.
         /// </summary>
+        public CheckBox checkBoxTLB;
         private TextBox textBoxTLBAddress;
         private uint processorReturnStartAddress;
         private uint processorReturnStartAddressTLB;
@@ -219,11 +219,10 @@ namespace MIPSDisassembler
             this.listViewProcessorChoice.Clear();
             if (this.tabControlProcessorChoice.SelectedIndex != -1)
             {
-                int num;
                 disassembler.processorRow[] processorRowArray = this.configFile.tab[this.tabControlProcessorChoice.SelectedIndex].GetprocessorRows();
-                for (num = 0; num < processorRowArray.Length; num++)
+                for (int i = 0; i < processorRowArray.Length; i++)
                 {
-                    disassembler.processorRow processorRow = processorRowArray[num];
+                    disassembler.processorRow processorRow = processorRowArray[i];
                     this.listViewProcessorChoice.Items.Add(processorRow.name);
                 }
                 if (this.listViewProcessorChoice.Items.Count > 0)
@@ -243,9 +242,9 @@ namespace MIPSDisassembler
         private void LoadTabs()
         {
             this.tabControlProcessorChoice.TabPages.Clear();
-            for (int num = 0; num < this.configFile.tab.Count; num++)
+            for (int i = 0; i < this.configFile.tab.Count; i++)
             {
-                this.tabControlProcessorChoice.TabPages.Add(this.configFile.tab[num].name);
+                this.tabControlProcessorChoice.TabPages.Add(this.configFile.tab[i].name);
             }
             this.tabControlProcessorChoice.SelectedIndex = 0;
             // Called explicitly because SelectedIndexChanged may not fire when the index is
@@ -315,8 +314,7 @@ namespace MIPSDisassembler
         {
             get
             {
-                disassembler.processorRow processorRow = this.processorReturnRow;
-                return processorRow;
+                return this.processorReturnRow;
             }
         }
 
@@ -324,8 +322,7 @@ namespace MIPSDisassembler
         {
             get
             {
-                uint address = this.processorReturnStartAddress;
-                return address;
+                return this.processorReturnStartAddress;
             }
         }
 
@@ -333,8 +330,7 @@ namespace MIPSDisassembler
         {
             get
             {
-                uint address = this.processorReturnStartAddressTLB;
-                return address;
+                return this.processorReturnStartAddressTLB;
             }
         }
 

@@ -100,11 +100,8 @@ namespace MIPSDisassembler
             {
                 ((System.Timers.Timer)sender).Stop();
             }
-            float value;
-            value = (float)this.getProgressDelegate();
-            object[] objArray;
-            objArray = new object[] { value };
-            this.Invoke(new UpdateProgressDelegate(this.UpdateProgressBar), objArray);
+            float value = this.getProgressDelegate();
+            this.Invoke(new UpdateProgressDelegate(this.UpdateProgressBar), value);
         }
 
         protected override void Dispose(bool disposing)
