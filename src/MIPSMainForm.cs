@@ -2885,17 +2885,16 @@ namespace MIPSDisassembler
         {
             try
             {
-                UInt32 tmp = uint.Parse(address, System.Globalization.NumberStyles.HexNumber);
+                UInt32 location = uint.Parse(address, System.Globalization.NumberStyles.HexNumber);
                 // Addresses are rounded down to a multiple of 4, because rows exist only for
                 // word-aligned locations.
-                tmp = tmp & 0xfffffffc;
+                location = location & 0xfffffffc;
                 bool foundMessage = false;
-                if (IsValidLocation(tabControlDisassembles.SelectedIndex, tmp))
+                if (IsValidLocation(tabControlDisassembles.SelectedIndex, location))
                 {
                     int length;
                     string text;
-                    UInt32 tmp2 = tmp;
-                    address = tmp2.ToString("X8") + ":";
+                    address = location.ToString("X8") + ":";
                     Module.LockWindowUpdate(mipsDisassemblerControl.Handle);
                     foundMessage = false;
                     // The first pass looks for a row with this address that also starts with
@@ -3179,13 +3178,11 @@ namespace MIPSDisassembler
         private void gotoAddressToolStripMenuItem_Click(object sender, EventArgs e)
         {
             ToolStripMenuItem toolStripMenuItem = (ToolStripMenuItem)sender;
-            uint tmp;
             MIPSDisassemblerControlsControl mipsDisassemblerControl = (MIPSDisassemblerControlsControl)toolStripMenuItem.GetCurrentParent().Tag;
-            tmp = (uint)toolStripMenuItem.Tag;
+            uint location = (uint)toolStripMenuItem.Tag;
             try
             {
-                UInt32 tmp2 = tmp;
-                GoToAddress(mipsDisassemblerControl, tmp2.ToString("X8"), null);
+                GoToAddress(mipsDisassemblerControl, location.ToString("X8"), null);
             }
             finally
             {
